@@ -1,0 +1,606 @@
+using CommerceFulfillment.Entity;
+using Microsoft.SqlServer.Management.Common;
+using Microsoft.SqlServer.Management.Smo;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Security;
+using System.Security.Cryptography;
+using System.Text;
+using System.Web;
+
+namespace CommerceFulfillment.DataAccess
+{
+    /// <summary>
+    /// Generates versioned CRUD and search stored procedures for one table by reading its columns
+    /// through SMO. Each generator drops any existing procedure of the same name before creating
+    /// it, so rerunning with the same version replaces the procedures in place.
+    /// </summary>
+    public class SqlManagement
+    {
+        #region member
+        private string connString;
+
+        public string ConnectionString
+        {
+            get { return connString; }
+            set { connString = value; }
+        }
+        #endregion
+
+        #region public
+        /// <summary>
+        /// Creates Stored Procedures for inserting, updating, deleting and selecting by id using naming conventions compatible 
+        /// with the generic data access patterns using in the SqlStoredProcedureDataAccess class
+        /// </summary>
+        public void CreateStoredProcedures(string databaseName, string tableName, string schema)
+        {
+            // Version 1 is the suffix the data layer's default constructor looks for, so
+            // procedures made here are found without extra setup.
+            CreateStoredProcedures(databaseName, tableName, schema, 1);
+        }
+
+        /// <summary>
+        /// Creates Stored Procedures for inserting, updating, deleting and selecting by id using naming conventions compatible 
+        /// with the generic data access patterns using in the SqlStoredProcedureDataAccess class
+        /// </summary>
+        public void CreateStoredProcedures(string databaseName, string tableName, string schema, short version)
+        {
+            SqlConnection conn = null;
+            SqlCommand cmd = null;
+
+            try
+            {
+                conn = new SqlConnection(ConnectionString);
+                conn.Open();
+
+                ServerConnection sConn = new ServerConnection(conn);
+                Server ss = new Server(sConn);
+                // Database is built from the name and refreshed rather than taken from the
+                // server's collection, so it reads the current table and column metadata over the
+                // caller's connection.
+                Database db = new Database(ss, databaseName);
+                db.Refresh();
+
+                ColumnCollection flds = null;
+
+                // No break here, so when several tables match, the last one wins. When none match,
+                // flds stays null and the queries below throw.
+                foreach (Table t in db.Tables)
+                {
+                    if (t.Name == tableName && t.Schema == schema)
+                    {
+                        flds = t.Columns;
+                    }
+                }
+
+                // Only the first primary key column is used below, so for a composite key the
+                // generated Get, Delete and Update filter on that one column alone.
+                var keys = from fld in flds.Cast<Column>()
+                           where fld.InPrimaryKey
+                           select fld;
+                // These columns become the optional filters of the search procedure. Full-text,
+                // sparse and uniqueidentifier columns are left out, so callers can't filter on
+                // them.
+                var fields = from fld in flds.Cast<Column>()
+                             where ! fld.InPrimaryKey && !fld.IsFullTextIndexed && !fld.IsSparse &&
+                             fld.DataType.Name != "uniqueidentifier"
+                             select fld;
+
+                string keyFieldDeclaration = string.Empty;
+                string keyFieldName = string.Empty;
+
+                if (keys != null && keys.Count() > 0)
+                {
+                    // Produces the WHERE text, e.g. key "Id" gives "Id = @Id". The data layer sets
+                    // "@Id" by that exact name, so the key column must be called Id for the calls
+                    // to bind.
+                    keyFieldDeclaration = string.Format("{0} = @{0}", keys.First().Name);
+
+                    // Only types containing "char" get a length, e.g. nvarchar with MaximumLength
+                    // 50 gives "@Id nvarchar(50)". Other types are written bare.
+                    if (keys.First().DataType.Name.Contains("char"))
+                    {
+                        keyFieldName = string.Format("@{0} {1}({2})", keys.First().Name, keys.First().DataType.Name,
+                                                        keys.First().DataType.MaximumLength);
+                    }
+                    else
+                    {
+                        keyFieldName = string.Format("@{0} {1}", keys.First().Name, keys.First().DataType.Name);
+
+                    }
+                    // The argument named keyFieldName holds the parameter declaration and
+                    // keyFieldDeclaration holds the WHERE clause. The parameter names on the
+                    // receiving methods follow the same swapped meaning, so the order of arguments
+                    // is what matters.
+                    CreateGetStoredProcedure(conn, schema, tableName, version, keys.First().Name, keyFieldName, keyFieldDeclaration,
+                        flds);
+                }
+
+                // The search procedure is created even for tables with no primary key. With no
+                // usable filter columns it takes no parameters and returns every row.
+                CreateListStoredProcedure(conn, schema, tableName, version, flds, fields.ToList());
+
+                // An empty WHERE clause would produce a DELETE with no condition, so Delete is
+                // only generated when a key exists.
+                if (!string.IsNullOrEmpty(keyFieldDeclaration))
+                {
+                    CreateDeleteProcedure(conn, schema, tableName, version, keyFieldName, keyFieldDeclaration);
+                }
+
+                // keys.First() has no guard here, unlike the block above, so a table without a
+                // primary key throws at this point, after Get, List and Delete have already been
+                // created.
+                CreateInsertStoredProcedure(conn, schema, tableName, version, keys.First().Name, flds);
+
+                // With no key, the WHERE clause is empty and the update generator only drops the
+                // old procedure without recreating it.
+                CreateUpdateStoredProcedure(conn, schema, tableName, version, keyFieldName, keyFieldDeclaration, flds);
+            }
+            finally
+            {
+                if (cmd != null) cmd.Dispose();
+                if (conn != null) conn.Dispose();
+            }
+        }
+        #endregion
+
+        #region private
+        private void CreateDeleteProcedure(SqlConnection conn, string schema, string tableName, short version, string keyFieldDeclaration, string keyFieldWhereClause)
+        {
+            StringBuilder sb;
+            SqlCommand cmd = null;
+
+            try
+            {
+                string procName = string.Format("Delete{0}_v{1}", tableName, version);
+                sb = new StringBuilder();
+                // The existence check binds schema and procedure name as parameters. DROP and
+                // CREATE can't take identifiers as parameters, so the names are concatenated into
+                // the text.
+                sb.Append("if exists(select ROUTINE_NAME from INFORMATION_SCHEMA.ROUTINES ");
+                sb.Append(" WHERE ROUTINE_SCHEMA = @schema AND ROUTINE_NAME = @procName");
+                // Only the schema is bracketed. A procedure name built from a table name with
+                // spaces or reserved words would not parse.
+                sb.Append(")\r\nBEGIN\r\nDROP PROCEDURE [");
+                sb.Append(schema);
+                sb.Append("].");
+                sb.Append(procName);
+                sb.Append("\r\nEND\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.Parameters.AddWithValue("@schema", schema);
+                cmd.Parameters.AddWithValue("@procName", procName);
+                cmd.ExecuteNonQuery();
+
+                sb = new StringBuilder();
+                sb.Append("CREATE PROCEDURE [");
+                sb.Append(schema);
+                sb.Append("].");
+                sb.Append(procName);
+                sb.Append("\r\n");
+                sb.Append(keyFieldDeclaration);
+                sb.Append("\r\nAS\r\nDELETE [");
+                sb.Append(schema);
+                sb.Append("].[");
+                sb.Append(tableName);
+                sb.Append("]\r\nWHERE ");
+                sb.Append(keyFieldWhereClause);
+                sb.Append("\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                if (cmd != null) cmd.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// keyFieldName is accepted but not used. The declaration and WHERE text come from the two
+        /// string arguments after it.
+        /// </summary>
+        private void CreateGetStoredProcedure(SqlConnection conn, string schema, string tableName, short version, string keyFieldName, string keyFieldDeclaration, string keyFieldWhereClause, 
+            ColumnCollection fields)
+        {
+            StringBuilder sb;
+            SqlCommand cmd = null;
+            try
+            {
+                string procName = string.Format("Get{0}ById_v{1}", tableName, version);
+                sb = new StringBuilder();
+                sb.Append("if exists(select ROUTINE_NAME from INFORMATION_SCHEMA.ROUTINES ");
+                sb.Append(" WHERE ROUTINE_SCHEMA = @schema AND ROUTINE_NAME = @procName");
+                sb.Append(")\r\nBEGIN\r\nDROP PROCEDURE [");
+                sb.Append(schema);
+                sb.Append("].");
+                sb.Append(procName);
+                sb.Append("\r\nEND\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.Parameters.AddWithValue("@schema", schema);
+                cmd.Parameters.AddWithValue("@procName", procName);
+                cmd.ExecuteNonQuery();
+                sb = new StringBuilder();
+                sb.Append("CREATE PROCEDURE [");
+                sb.Append(schema);
+                sb.Append("].");
+                sb.Append(procName);
+                sb.Append("\r\n");
+                sb.Append(keyFieldDeclaration);
+                sb.Append("\r\nAS\r\nSELECT ");
+                // Selects every column, including those left out of the search filters, so the
+                // entity can be fully filled by matching names.
+                for (int i = 0; i < fields.Count; i++)
+                {
+                    if (i > 0) sb.Append(", ");
+                    sb.Append("[");
+                    sb.Append(fields[i].Name);
+                    sb.Append("] ");
+                }
+                sb.Append("\r\nFROM [");
+                sb.Append(schema);
+                sb.Append("].[");
+                sb.Append(tableName);
+                sb.Append("]\r\nWHERE ");
+                sb.Append(keyFieldWhereClause);
+                sb.Append("\r\n");
+                
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                if (cmd != null) cmd.Dispose();
+            }
+        }
+
+        private void CreateInsertStoredProcedure(SqlConnection conn, string schema, string tableName, short version, string keyFieldName,
+            ColumnCollection fields)
+        {
+            StringBuilder sb;
+            SqlCommand cmd = null;
+
+            try
+            {
+                string procName = string.Format("Insert{0}_v{1}", tableName, version);
+                sb = new StringBuilder();
+                sb.Append("if exists(select ROUTINE_NAME from INFORMATION_SCHEMA.ROUTINES ");
+                sb.Append(" WHERE ROUTINE_SCHEMA = @schema AND ROUTINE_NAME = @procName");
+                sb.Append(")\r\nBEGIN\r\nDROP PROCEDURE ");
+                sb.Append(schema);
+                sb.Append(".");
+                sb.Append(procName);
+                sb.Append("\r\nEND\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.Parameters.AddWithValue("@schema", schema);
+                cmd.Parameters.AddWithValue("@procName", procName);
+                cmd.ExecuteNonQuery();
+
+                // A table with no columns is left with only the drop, and no Insert procedure.
+                if (fields.Count > 0)
+                {
+                    sb = new StringBuilder();
+                    sb.Append("CREATE PROCEDURE [");
+                    sb.Append(schema);
+                    sb.Append("].");
+                    sb.Append(procName);
+                    sb.Append("\r\n");
+
+                    // Key columns become local variables instead of input parameters, so the
+                    // database assigns them and the caller never passes them.
+                    StringBuilder selectKeys = new StringBuilder();
+
+                    for (int i = 0; i < fields.Count; i++)
+                    {
+                        if (!fields[i].InPrimaryKey)
+                        {
+                            sb.Append("@");
+                            sb.Append(fields[i].Name);
+                            sb.Append(" ");
+
+                            if (fields[i].DataType.Name.Contains("char"))
+                            {
+                                sb.Append(string.Format("{0}({1})", fields[i].DataType.Name, fields[i].DataType.MaximumLength));
+                            }
+                            else
+                            {
+                                sb.Append(fields[i].DataType.Name);
+                            }
+
+                            // The separator checks the position in all columns, not among non-key
+                            // columns. If a key column is last, the list ends with a trailing
+                            // comma and the CREATE fails. The same applies to the two loops below.
+                            if (i < fields.Count - 1) sb.Append(", ");
+                        }
+                        else
+                        {
+                            selectKeys.Append("\r\nDECLARE @");
+                            selectKeys.Append(fields[i].Name);
+                            selectKeys.Append(" ");
+
+                            if (fields[i].DataType.Name.Contains("char"))
+                            {
+                                selectKeys.Append(string.Format("{0}({1})", fields[i].DataType.Name, fields[i].DataType.MaximumLength));
+                            }
+                            else
+                            {
+                                selectKeys.Append(fields[i].DataType.Name);
+                            }
+                        }
+                    }
+
+                    sb.Append("\r\nAS");
+                    sb.Append(selectKeys.ToString());
+                    sb.Append("\r\nINSERT INTO [");
+                    sb.Append(schema);
+                    sb.Append("].[");
+                    sb.Append(tableName);
+                    sb.Append("]");
+                    sb.Append(" (");
+
+                    for (int i = 0; i < fields.Count; i++)
+                    {
+                        if (!fields[i].InPrimaryKey)
+                        {
+                            sb.Append("[");
+                            sb.Append(fields[i].Name);
+                            sb.Append("]");
+
+                            if (i < fields.Count - 1) sb.Append(", ");
+                        }
+                    }
+                    sb.Append(")\r\nvalues (");
+
+                    for (int i = 0; i < fields.Count; i++)
+                    {
+                        if (!fields[i].InPrimaryKey)
+                        {
+                            sb.Append("@");
+                            sb.Append(fields[i].Name);
+                            if (i < fields.Count - 1) sb.Append(", ");
+                        }
+                    }
+                    // SCOPE_IDENTITY() only returns a value for identity keys. For other key types
+                    // the local stays NULL and the final SELECT returns no row.
+                    sb.Append(") \r\nselect @");
+                    sb.Append(keyFieldName);
+                    sb.Append(" = SCOPE_IDENTITY()\r\n");
+                    // The inserted row is returned so the data layer can copy generated values,
+                    // such as the new key, back onto the entity.
+                    sb.Append("SELECT * FROM [");
+                    sb.Append(schema);
+                    sb.Append("].[");
+                    sb.Append(tableName);
+                    sb.Append("]\r\nWHERE ");
+                    sb.Append(keyFieldName);
+                    sb.Append(" = @");
+                    sb.Append(keyFieldName);
+
+                    cmd = new SqlCommand(sb.ToString(), conn);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                if (cmd != null) cmd.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Creates stored procedures for gettong a List of Entites with Search functionality.
+        /// This Procuedure inseted accepts a limited set of search fields
+        /// </summary>
+        /// <param name="conn"></param>
+        /// <param name="schema"></param>
+        /// <param name="tableName"></param>
+        /// <param name="fields"></param>
+        /// <param name="filterFields"></param>
+        private void CreateListStoredProcedure(SqlConnection conn, string schema, string tableName, short version,
+            ColumnCollection fields, List<Column> filterFields)
+        {
+            StringBuilder sb;
+            SqlCommand cmd = null;
+            try
+            {
+                string query = string.Empty;
+                string inParams = string.Empty;
+                if (filterFields != null && filterFields.Count > 0)
+                {
+                    foreach (Column fld in filterFields)
+                    {
+                        if (!string.IsNullOrEmpty(query))
+                        {
+                            query += " AND ";
+                        }
+
+                        // Text columns compare through ISNULL with an empty string, so a NULL
+                        // parameter matches rows whose column is NULL. A plain "col = col" would
+                        // drop those rows.
+                        if (fld.DataType.Name.Contains("char") || fld.DataType.Name.Contains("text"))
+                        {
+                            query += string.Format("ISNULL({0}, '') = ISNULL(@{0}, ISNULL({0}, ''))", fld.Name);
+                            
+                        }
+                        else
+                        {
+                            // For non-text columns a NULL parameter gives "col = col", which is
+                            // false when the column is NULL, so such rows are excluded even
+                            // without a filter on that column.
+                            query += string.Format("{0} = ISNULL(@{0}, {0}) ", fld.Name);
+                        }
+
+                        if (!string.IsNullOrEmpty(inParams))
+                        {
+                            inParams += ", ";
+                        }
+
+                        if (fld.DataType.Name.Contains("char") || fld.DataType.Name.Contains("text"))
+                        {
+                            // Text types include "text" here, unlike the other generators, so a
+                            // text or ntext column gets a length taken from MaximumLength.
+                            inParams += string.Format("@{0} {1}({2})", fld.Name, 
+                                    fld.DataType.Name, fld.DataType.MaximumLength);
+                        }
+                        else
+                        {
+                            inParams += string.Format("@{0} {1}", fld.Name, fld.DataType.Name);
+                        }
+                    }
+                }
+
+                string procName = string.Format("Get{0}_v{1}", tableName, version);
+                sb = new StringBuilder();
+                sb.Append("if exists(select ROUTINE_NAME from INFORMATION_SCHEMA.ROUTINES ");
+                sb.Append(" WHERE ROUTINE_SCHEMA = @schema AND ROUTINE_NAME = @procName");
+                sb.Append(")\r\nBEGIN\r\nDROP PROCEDURE [");
+                sb.Append(schema);
+                sb.Append("].");
+                sb.Append(procName);
+                sb.Append("\r\nEND\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.Parameters.AddWithValue("@schema", schema);
+                cmd.Parameters.AddWithValue("@procName", procName);
+                cmd.ExecuteNonQuery();
+
+                sb = new StringBuilder();
+                sb.Append("CREATE PROCEDURE [");
+                sb.Append(schema);
+                sb.Append("].");
+                sb.Append(procName);
+                sb.Append("\r\n");
+                sb.Append(inParams);
+                sb.Append("\r\nAS\r\nSELECT ");
+
+                for (int i = 0; i < fields.Count; i++)
+                {
+                    if (i > 0) sb.Append(", ");
+                    sb.Append("[");
+                    sb.Append(fields[i].Name);
+                    sb.Append("] ");
+
+                    // After each key column, its name is also returned as a literal column called
+                    // keyName. An entity read by List needs no keyName property, because unmatched
+                    // columns are skipped there.
+                    if (fields[i].InPrimaryKey)
+                    {
+                        sb.Append(", '");
+                        sb.Append(fields[i].Name);
+                        sb.Append("' AS keyName");
+                    }
+                }
+                sb.Append("\r\nFROM [");
+                sb.Append(schema);
+                sb.Append("].[");
+                sb.Append(tableName);
+                sb.Append("] ");
+                if (!string.IsNullOrEmpty(query))
+                {
+                    sb.Append("\r\nWHERE ");
+                    sb.Append(query);
+                }
+                sb.Append("\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                if (cmd != null) cmd.Dispose();
+            }
+        }
+
+        private void CreateUpdateStoredProcedure(SqlConnection conn, string schema, string tableName, short version, 
+            string keyFieldDeclaration, string keyFieldWhereClause, ColumnCollection fields)
+        {
+            StringBuilder sb;
+            SqlCommand cmd = null;
+
+            try
+            {
+                string procName = string.Format("Update{0}_v{1}", tableName, version);
+                sb = new StringBuilder();
+                sb.Append("if exists(select ROUTINE_NAME from INFORMATION_SCHEMA.ROUTINES ");
+                sb.Append(" WHERE ROUTINE_SCHEMA = @schema AND ROUTINE_NAME = @procName");
+                sb.Append(")\r\nBEGIN\r\nDROP PROCEDURE ");
+                sb.Append(schema);
+                sb.Append(".");
+                sb.Append(procName);
+                sb.Append("\r\nEND\r\n");
+
+                cmd = new SqlCommand(sb.ToString(), conn);
+                cmd.Parameters.AddWithValue("@schema", schema);
+                cmd.Parameters.AddWithValue("@procName", procName);
+                cmd.ExecuteNonQuery();
+
+                // Without a key there is no WHERE clause, and the procedure is only dropped. This
+                // avoids an UPDATE that would change every row.
+                if (fields.Count > 0 && !string.IsNullOrEmpty(keyFieldWhereClause))
+                {
+                    sb = new StringBuilder();
+                    sb.Append("CREATE PROCEDURE [");
+                    sb.Append(schema);
+                    sb.Append("].");
+                    sb.Append(procName);
+                    sb.Append("\r\n");
+
+                    // Every column, key included, is declared as a parameter, so the caller passes
+                    // the key for the WHERE clause alongside the new values.
+                    for (int i = 0; i < fields.Count; i++)
+                    {
+                        sb.Append("@");
+                        sb.Append(fields[i].Name);
+                        sb.Append(" ");
+
+                        if (fields[i].DataType.Name.Contains("char"))
+                        {
+                            sb.Append(string.Format("{0}({1})", fields[i].DataType.Name, fields[i].DataType.MaximumLength));
+                        }
+                        else
+                        {
+                            sb.Append(fields[i].DataType.Name);
+                        }
+
+                        if (i < fields.Count - 1) sb.Append(", ");
+                    }
+                    sb.Append("\r\nAS\r\nupdate [");
+                    sb.Append(schema);
+                    sb.Append("].[");
+                    sb.Append(tableName);
+                    sb.Append("]\r\nSET ");
+
+                    for (int i = 0; i < fields.Count; i++)
+                    {
+                        if (!fields[i].InPrimaryKey)
+                        {
+                            sb.Append("[");
+                            sb.Append(fields[i].Name);
+                            sb.Append("]=@");
+                            sb.Append(fields[i].Name);
+
+                            // Same trailing-comma effect as in insert when the last column is a
+                            // key.
+                            if (i < fields.Count - 1) sb.Append(", ");
+                        }
+                    }
+                    sb.Append("\r\nWHERE ");
+                    sb.Append(keyFieldWhereClause);
+                    sb.Append("\r\n");
+
+                    cmd = new SqlCommand(sb.ToString(), conn);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                if (cmd != null) cmd.Dispose();
+            }
+        }
+        #endregion
+    }
+}

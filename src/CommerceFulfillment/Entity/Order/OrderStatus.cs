@@ -1,0 +1,15 @@
+namespace CommerceFulfillment.Entity.Order
+{
+  /// <summary>
+  /// Has no members yet; it only serves as a type marker.
+  /// </summary>
+  public class OrderStatus
+  {
+
+    #region Constructors
+    public OrderStatus()
+    {
+    }
+    #endregion
+  }
+}
