@@ -17,7 +17,6 @@ using MarsFramework.Entities;
 using CommerceFulfillment.Service.Talbelor;
 using CommerceFulfillment.DataAccess;
 using CommerceFulfillment.Entity;
-using CommerceFulfillment.Service.Prepaid;
 using System.Text;
 
 
@@ -170,7 +169,7 @@ namespace Talbelor
                 parameters.Add("ErrorCode", GetStatusCodeFromErrorMessage(ErrorFields.PROCESS_FAILURE).ToString());
                 parameters.Add("ErrorDescription", "ProcessingError");
                 // The caller always gets a result object; the exception itself is only logged.
-                PopulateStatus(searchResults.status, ErrorFields.PROCESS_FAILURE, parameters, true);
+                searchResults.status = PopulateStatus(ErrorFields.PROCESS_FAILURE, parameters, true);
                 EventServiceHelper.MakeLogEntry("ProcessingError",marsEvent, ex,
                    AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
                 return searchResults;
@@ -198,7 +197,7 @@ namespace Talbelor
 
                 // Status lookup is not supported by this provider, so every request gets a
                 // NOT_IMPLEMENTED status whatever its options.
-                PopulateStatus(searchResults.status, ErrorFields.NOT_IMPLEMENTED, null, true);
+                searchResults.status = PopulateStatus(ErrorFields.NOT_IMPLEMENTED, null, true);
                 EventServiceHelper.MakeLogEntry("GetOrderResponse", marsEvent, AppDomain.CurrentDomain.FriendlyName, searchResults, Severity.Information);
 
             }
@@ -289,7 +288,7 @@ namespace Talbelor
                 parameters.Add("ExternalServiceCallName", "Talbelor");
                 parameters.Add("ErrorCode", GetStatusCodeFromErrorMessage(ErrorFields.PROCESS_FAILURE).ToString());
                 parameters.Add("ErrorDescription", "ProcessingError");
-                PopulateStatus(searchResults.status, ErrorFields.PROCESS_FAILURE, parameters, true);
+                searchResults.status = PopulateStatus(ErrorFields.PROCESS_FAILURE, parameters, true);
                 EventServiceHelper.MakeLogEntry("ProcessingError", marsEvent, ex,
                    AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
                 return searchResults;
@@ -1203,7 +1202,7 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                 parameters.Add("ExternalServiceCallName", "Talbelor");
                 parameters.Add("ErrorCode", GetStatusCodeFromErrorMessage(ErrorFields.PROCESS_FAILURE).ToString());
                 parameters.Add("ErrorDescription", "ProcessingError");
-                PopulateStatus(searchs.status, ErrorFields.PROCESS_FAILURE, parameters, true);
+                searchs.status = PopulateStatus(ErrorFields.PROCESS_FAILURE, parameters, true);
                 EventServiceHelper.MakeLogEntry("ProcessingError", marsEvent, ex,
                    AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
                 return searchs;
