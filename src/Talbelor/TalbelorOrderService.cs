@@ -602,19 +602,17 @@ namespace Talbelor
                 if ((wex.Message != null) && (wex.Message.Trim().ToLower().Equals("the operation has timed out")))
                 {
                     EventServiceHelper.MakeLogEntry("ProcessingError", marsEvent, wex, AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
-                    // The status is set on the local result, but the value returned below is the
-                    // helper's response, so that status does not reach the caller.
                     searchResults.status = PopulateStatus(ErrorFields.TIMEOUT, null, true);
 
                     // The provider event is not closed on this path.
-                    return SubmitOrdersResponseHelper.Response;
+                    return searchResults;
                 }
                 else
                 {
                     EventServiceHelper.MakeLogEntry("ProcessingError", marsEvent, wex, AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
                     searchResults.status = PopulateStatus(ErrorFields.SUBSYTEM_EXCEPTION, null, true);
 
-                    return SubmitOrdersResponseHelper.Response;
+                    return searchResults;
                 }
             }
             catch

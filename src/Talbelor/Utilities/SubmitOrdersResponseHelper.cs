@@ -56,6 +56,7 @@ namespace Talbelor.Utilities
             {
                 this.Response.status = new ServiceStatus();
             }
+            this.Response.serverError = true;
             
             string[] ErrorsCodes = errorMessage.Split('|');
             if (ErrorsCodes.Length > 0)
