@@ -30,6 +30,16 @@ namespace Example
                 case "status":
                     Print(new TalbelorOrderService().GetOrderStatus(HostData(new OrderStatusSearchOptions())));
                     return 0;
+                case "submit":
+                    if (args.Length != 2)
+                        return Usage();
+                    Print(new TalbelorOrderService().SubmitOrders(HostData(Read<SubmitOrdersSearchOptions>(args[1]))));
+                    return 0;
+                case "cancel":
+                    if (args.Length != 2)
+                        return Usage();
+                    Print(new TalbelorOrderService().UpdateOrders(HostData(Read<UpdateOrdersSearchOptions>(args[1]))));
+                    return 0;
                 case "brand":
                     return RunBrand(args.Skip(1).ToArray());
                 default:
@@ -93,7 +103,7 @@ namespace Example
         #region private
         private static int Usage()
         {
-            Console.WriteLine("usage: status");
+            Console.WriteLine("usage: status | submit FILE | cancel FILE");
             Console.WriteLine("       brand insert NAME APIKEY SECURITYTOKEN ENDPOINTURL SERVICEIMPLEMENTATIONNAME");
             Console.WriteLine("       brand get ID | brand list [NAME] | brand delete ID");
             Console.WriteLine("       brand update ID NAME APIKEY SECURITYTOKEN ENDPOINTURL SERVICEIMPLEMENTATIONNAME");
@@ -112,6 +122,14 @@ namespace Example
             hostEvent.StartDateTime = DateTime.Now;
             data.iEvent = hostEvent;
             return data;
+        }
+
+        private static T Read<T>(string file)
+        {
+            using (StreamReader reader = new StreamReader(file))
+            {
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+            }
         }
 
         private static void Print(object result)

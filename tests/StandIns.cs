@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using CommerceFulfillment.DataAccess;
+using CommerceFulfillment.Entity;
 
 namespace Tests
 {
@@ -9,6 +13,15 @@ namespace Tests
     internal static class StandIns
     {
         internal const int SqlServerPort = 14339;
+        internal const string SolutionId = "solution-tests";
+        internal const string SecurityToken = "token-tests";
+
+        private static readonly Lazy<int> provider = new Lazy<int>(() =>
+        {
+            int port = FreePort();
+            TalbelorApiStandIn.Program.Start(port, SolutionId, SecurityToken);
+            return port;
+        });
 
         private static readonly Lazy<bool> sqlServer = new Lazy<bool>(() =>
         {
@@ -19,6 +32,27 @@ namespace Tests
         internal static void StartSqlServer()
         {
             _ = sqlServer.Value;
+        }
+
+        /// <summary>
+        /// Stores a new brand with the tests' credentials whose endpoint is the provider stand-in,
+        /// or, with listening false, a loopback port where nothing listens.
+        /// </summary>
+        internal static string StoreBrand(bool listening)
+        {
+            StartSqlServer();
+            int port = listening ? provider.Value : FreePort();
+            Brand brand = new Brand { Name = "Brand-" + Guid.NewGuid(), APIKey = SolutionId, SecurityToken = SecurityToken, EndpointUrl = "http://127.0.0.1:" + port + "/", ServiceImplementationName = "Talbelor" };
+            return new SqlStoredProcedureDataAccess<Brand>().Insert(brand).Name;
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
     }
 }
