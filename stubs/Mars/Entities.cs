@@ -156,8 +156,6 @@ namespace Obvifen.MMS.Entities.Order
 
     public class NonInventoryOrderItem
     {
-        public Collection<ItemCustomization> itemCustomizations;
-        public string quantity;
     }
 
     public class RecipientInformation

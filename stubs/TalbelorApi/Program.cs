@@ -102,7 +102,7 @@ namespace TalbelorApiStandIn
                         if (!orders.TryGetValue(transaction, out cancelled) || cancelled)
                             return Reply("1", "Unknown or already cancelled transaction");
                         orders[transaction] = true;
-                        return Reply("0", "Cancelled") + "&partner_transaction_id=" + transaction;
+                        return Reply("0", "Cancelled");
                     default:
                         return Reply("1000", "Unknown request type");
                 }
