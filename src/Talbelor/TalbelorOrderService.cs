@@ -597,14 +597,15 @@ namespace Talbelor
             }
             catch (System.Net.WebException wex)
             {
+                UpdateProviderEvent(Mode.Failure);
                 // A timeout is recognised only by the exception's message text, compared after
-                // trimming and lowercasing; any other wording is treated as a subsystem exception.
-                if ((wex.Message != null) && (wex.Message.Trim().ToLower().Equals("the operation has timed out")))
+                // trimming, lowercasing and dropping a final '.'; any other wording is treated as a
+                // subsystem exception.
+                if ((wex.Message != null) && (wex.Message.Trim().ToLower().TrimEnd('.').Equals("the operation has timed out")))
                 {
                     EventServiceHelper.MakeLogEntry("ProcessingError", marsEvent, wex, AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
                     searchResults.status = PopulateStatus(ErrorFields.TIMEOUT, null, true);
 
-                    // The provider event is not closed on this path.
                     return searchResults;
                 }
                 else
@@ -1423,9 +1424,9 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                             // After the inner catch, UpdateProviderEvent may run a second time for
                             // the same event, recording Failure again.
                             UpdateProviderEvent(Mode.Failure);
-                            // The timeout test relies on the exception message text, as in the
-                            // submit path.
-                            if ((ex.Message != null) && (ex.Message.Trim().ToLower().Equals("the operation has timed out")))
+                            // The timeout test relies on the exception message text, with a final
+                            // '.' dropped, as in the submit path.
+                            if ((ex.Message != null) && (ex.Message.Trim().ToLower().TrimEnd('.').Equals("the operation has timed out")))
                             {
                                 UpdateOrdersResponseHelper.AppendError(ErrorFields.TIMEOUT, new Dictionary<string, string> { });
                                 EventServiceHelper.MakeLogEntry("ProcessingError", providerEvent, ex,
