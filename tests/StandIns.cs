@@ -34,14 +34,34 @@ namespace Tests
             _ = sqlServer.Value;
         }
 
+        // Takes connections into its backlog and never answers them.
+        private static readonly Lazy<TcpListener> silent = new Lazy<TcpListener>(() =>
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            return listener;
+        });
+
         /// <summary>
         /// Stores a new brand with the tests' credentials whose endpoint is the provider stand-in,
         /// or, with listening false, a loopback port where nothing listens.
         /// </summary>
         internal static string StoreBrand(bool listening)
         {
+            return StoreBrand(listening ? provider.Value : FreePort());
+        }
+
+        /// <summary>
+        /// Stores a new brand whose endpoint accepts the connection and never answers.
+        /// </summary>
+        internal static string StoreSilentBrand()
+        {
+            return StoreBrand(((IPEndPoint)silent.Value.LocalEndpoint).Port);
+        }
+
+        private static string StoreBrand(int port)
+        {
             StartSqlServer();
-            int port = listening ? provider.Value : FreePort();
             Brand brand = new Brand { Name = "Brand-" + Guid.NewGuid(), APIKey = SolutionId, SecurityToken = SecurityToken, EndpointUrl = "http://127.0.0.1:" + port + "/", ServiceImplementationName = "Talbelor" };
             return new SqlStoredProcedureDataAccess<Brand>().Insert(brand).Name;
         }

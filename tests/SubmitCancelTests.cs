@@ -139,6 +139,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ProviderThatNeverAnswersGivesTimeout()
+        {
+            string brand = StandIns.StoreSilentBrand();
+
+            AssertStatus(ErrorFields.TIMEOUT, Submit(Order(brand, Guid.NewGuid().ToString())).status);
+            AssertStatus(ErrorFields.TIMEOUT, Cancel(brand, Guid.NewGuid().ToString()).status);
+        }
+
+        [Fact]
         public void CancelWithoutBrandIsNotSent()
         {
             UpdateOrdersSearchResult result = Cancel(null, Guid.NewGuid().ToString());
