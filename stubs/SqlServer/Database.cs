@@ -218,8 +218,7 @@ namespace SqlServerStandIn
         }
 
         // Text columns compare as ISNULL(col, '') = ISNULL(@col, ISNULL(col, '')), the others as
-        // col = ISNULL(@col, col), so a NULL in such a column never matches; the key's literal
-        // keyName column follows the key.
+        // (@col IS NULL OR col = @col); the key's literal keyName column follows the key.
         private static Result List(Table table, Dictionary<string, object> parameters)
         {
             List<Column> columns = new List<Column>();
@@ -235,7 +234,7 @@ namespace SqlServerStandIn
                 object value = row[table.Columns.IndexOf(c)];
                 if (c.Type == "nvarchar")
                     return wanted == null || TextEquals((string)value ?? "", (string)wanted);
-                return value != null && (wanted == null || value.Equals(wanted));
+                return wanted == null || (value != null && value.Equals(wanted));
             }));
             result.Columns = columns;
             int keyAt = columns.FindIndex(c => c.Key);

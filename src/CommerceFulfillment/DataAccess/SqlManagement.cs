@@ -58,10 +58,9 @@ namespace CommerceFulfillment.DataAccess
 
                 ServerConnection sConn = new ServerConnection(conn);
                 Server ss = new Server(sConn);
-                // Database is built from the name and refreshed rather than taken from the
-                // server's collection, so it reads the current table and column metadata over the
-                // caller's connection.
-                Database db = new Database(ss, databaseName);
+                // The existing database is taken from the server's collection and refreshed, so it
+                // reads the current table and column metadata over the caller's connection.
+                Database db = ss.Databases[databaseName];
                 db.Refresh();
 
                 ColumnCollection flds = null;
@@ -104,7 +103,7 @@ namespace CommerceFulfillment.DataAccess
                     if (keys.First().DataType.Name.Contains("char"))
                     {
                         keyFieldName = string.Format("@{0} {1}({2})", keys.First().Name, keys.First().DataType.Name,
-                                                        keys.First().DataType.MaximumLength);
+                                                        MaximumLength(keys.First().DataType));
                     }
                     else
                     {
@@ -130,10 +129,12 @@ namespace CommerceFulfillment.DataAccess
                     CreateDeleteProcedure(conn, schema, tableName, version, keyFieldName, keyFieldDeclaration);
                 }
 
-                // keys.First() has no guard here, unlike the block above, so a table without a
-                // primary key throws at this point, after Get, List and Delete have already been
-                // created.
-                CreateInsertStoredProcedure(conn, schema, tableName, version, keys.First().Name, flds);
+                // Insert reads the new key back by its name, so like Delete it is only generated
+                // when a key exists.
+                if (!string.IsNullOrEmpty(keyFieldDeclaration))
+                {
+                    CreateInsertStoredProcedure(conn, schema, tableName, version, keys.First().Name, flds);
+                }
 
                 // With no key, the WHERE clause is empty and the update generator only drops the
                 // old procedure without recreating it.
@@ -305,17 +306,17 @@ namespace CommerceFulfillment.DataAccess
 
                             if (fields[i].DataType.Name.Contains("char"))
                             {
-                                sb.Append(string.Format("{0}({1})", fields[i].DataType.Name, fields[i].DataType.MaximumLength));
+                                sb.Append(string.Format("{0}({1})", fields[i].DataType.Name, MaximumLength(fields[i].DataType)));
                             }
                             else
                             {
                                 sb.Append(fields[i].DataType.Name);
                             }
 
-                            // The separator checks the position in all columns, not among non-key
-                            // columns. If a key column is last, the list ends with a trailing
-                            // comma and the CREATE fails. The same applies to the two loops below.
-                            if (i < fields.Count - 1) sb.Append(", ");
+                            // A separator follows only when a non-key column comes later, so a key
+                            // column in last place leaves no trailing comma. The same applies to
+                            // the two loops below.
+                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
                         }
                         else
                         {
@@ -325,7 +326,7 @@ namespace CommerceFulfillment.DataAccess
 
                             if (fields[i].DataType.Name.Contains("char"))
                             {
-                                selectKeys.Append(string.Format("{0}({1})", fields[i].DataType.Name, fields[i].DataType.MaximumLength));
+                                selectKeys.Append(string.Format("{0}({1})", fields[i].DataType.Name, MaximumLength(fields[i].DataType)));
                             }
                             else
                             {
@@ -351,7 +352,7 @@ namespace CommerceFulfillment.DataAccess
                             sb.Append(fields[i].Name);
                             sb.Append("]");
 
-                            if (i < fields.Count - 1) sb.Append(", ");
+                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
                         }
                     }
                     sb.Append(")\r\nvalues (");
@@ -362,7 +363,7 @@ namespace CommerceFulfillment.DataAccess
                         {
                             sb.Append("@");
                             sb.Append(fields[i].Name);
-                            if (i < fields.Count - 1) sb.Append(", ");
+                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
                         }
                     }
                     // SCOPE_IDENTITY() only returns a value for identity keys. For other key types
@@ -418,20 +419,24 @@ namespace CommerceFulfillment.DataAccess
                             query += " AND ";
                         }
 
+                        // text and ntext can't be compared with =, so they are compared, and
+                        // their filter declared, as varchar(max) and nvarchar(max).
+                        string filterType = fld.DataType.Name.Replace("text", "varchar");
+                        string column = fld.DataType.Name.Contains("text") ? string.Format("CAST({0} AS {1}(max))", fld.Name, filterType) : fld.Name;
+
                         // Text columns compare through ISNULL with an empty string, so a NULL
                         // parameter matches rows whose column is NULL. A plain "col = col" would
                         // drop those rows.
                         if (fld.DataType.Name.Contains("char") || fld.DataType.Name.Contains("text"))
                         {
-                            query += string.Format("ISNULL({0}, '') = ISNULL(@{0}, ISNULL({0}, ''))", fld.Name);
+                            query += string.Format("ISNULL({1}, '') = ISNULL(@{0}, ISNULL({1}, ''))", fld.Name, column);
                             
                         }
                         else
                         {
-                            // For non-text columns a NULL parameter gives "col = col", which is
-                            // false when the column is NULL, so such rows are excluded even
-                            // without a filter on that column.
-                            query += string.Format("{0} = ISNULL(@{0}, {0}) ", fld.Name);
+                            // For non-text columns a NULL parameter leaves the filter off, so rows
+                            // whose column is NULL are kept too.
+                            query += string.Format("(@{0} IS NULL OR {0} = @{0}) ", fld.Name);
                         }
 
                         if (!string.IsNullOrEmpty(inParams))
@@ -441,10 +446,10 @@ namespace CommerceFulfillment.DataAccess
 
                         if (fld.DataType.Name.Contains("char") || fld.DataType.Name.Contains("text"))
                         {
-                            // Text types include "text" here, unlike the other generators, so a
-                            // text or ntext column gets a length taken from MaximumLength.
+                            // Text types include "text" here, unlike the other generators; a text
+                            // or ntext filter is declared as varchar(max) or nvarchar(max).
                             inParams += string.Format("@{0} {1}({2})", fld.Name, 
-                                    fld.DataType.Name, fld.DataType.MaximumLength);
+                                    filterType, fld.DataType.Name.Contains("text") ? "max" : MaximumLength(fld.DataType));
                         }
                         else
                         {
@@ -559,7 +564,7 @@ namespace CommerceFulfillment.DataAccess
 
                         if (fields[i].DataType.Name.Contains("char"))
                         {
-                            sb.Append(string.Format("{0}({1})", fields[i].DataType.Name, fields[i].DataType.MaximumLength));
+                            sb.Append(string.Format("{0}({1})", fields[i].DataType.Name, MaximumLength(fields[i].DataType)));
                         }
                         else
                         {
@@ -583,9 +588,8 @@ namespace CommerceFulfillment.DataAccess
                             sb.Append("]=@");
                             sb.Append(fields[i].Name);
 
-                            // Same trailing-comma effect as in insert when the last column is a
-                            // key.
-                            if (i < fields.Count - 1) sb.Append(", ");
+                            // As in insert, no trailing comma when the last column is a key.
+                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
                         }
                     }
                     sb.Append("\r\nWHERE ");
@@ -600,6 +604,15 @@ namespace CommerceFulfillment.DataAccess
             {
                 if (cmd != null) cmd.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The length written in a char type's declaration. SMO reports the length of a (max)
+        /// column as -1, which T-SQL writes as max.
+        /// </summary>
+        private static string MaximumLength(DataType dataType)
+        {
+            return dataType.MaximumLength == -1 ? "max" : dataType.MaximumLength.ToString();
         }
         #endregion
     }
