@@ -59,6 +59,7 @@ namespace Tests
             Brand brand = Insert("Update-" + Guid.NewGuid());
             brand.SecurityToken = "new token";
             brand.EndpointUrl = "http://127.0.0.1:2/";
+            brand.APIKey = "not listed";
 
             brands.Update(brand, new[] { "SecurityToken", "EndpointUrl" });
 
@@ -66,6 +67,7 @@ namespace Tests
             Assert.Equal("new token", read.SecurityToken);
             Assert.Equal("http://127.0.0.1:2/", read.EndpointUrl);
             Assert.Equal(brand.Name, read.Name);
+            Assert.Equal("key", read.APIKey);
         }
 
         [Fact]

@@ -138,11 +138,10 @@ namespace CommerceFulfillment.DataAccess
                     Type t = typeof(T);
                     for (int i = 0; i < rdr.FieldCount; i++)
                     {
-                        // There is no null check unlike List, so a column with no matching
-                        // property throws when its value is not NULL.
+                        // As in List, a column with no matching property is skipped.
                         PropertyInfo pi = t.GetProperty(rdr.GetName(i));
 
-                        if (!rdr.IsDBNull(i))
+                        if (!rdr.IsDBNull(i) && pi != null)
                         {
                             pi.SetValue(item, rdr.GetValue(i), null);
                         }
@@ -228,7 +227,7 @@ namespace CommerceFulfillment.DataAccess
                     {
                         PropertyInfo pi = t.GetProperty(rdr.GetName(i));
 
-                        if (!rdr.IsDBNull(i))
+                        if (!rdr.IsDBNull(i) && pi != null)
                         {
                             pi.SetValue(item, rdr.GetValue(i), null);
                         }
@@ -364,14 +363,16 @@ namespace CommerceFulfillment.DataAccess
                     }
                 }
 
-                //load up the parameters with values from Entity
+                //load up the parameters with values from Entity; a property left out of
+                //modifiedPropertyNames is sent with its stored value, so its column keeps it
                 Type t = typeof(T);
+                T stored = modifiedPropertyNames == null ? null : Get(Convert.ToInt64(t.GetProperty("Id").GetValue(updatedItem, null)));
                 PropertyInfo[] pis = t.GetProperties();
                 foreach (PropertyInfo pi in pis)
                 {
                     if (cmd.Parameters.Contains(string.Format("@{0}", pi.Name)))
                     {
-                        Object val = pi.GetValue(updatedItem, null);
+                        Object val = pi.GetValue(stored != null && !modifiedPropertyNames.Contains(pi.Name) ? stored : updatedItem, null);
 
                         if (val != null)
                         {
