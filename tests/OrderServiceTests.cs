@@ -1,10 +1,11 @@
 using System;
-using System.Collections.ObjectModel;
+using System.Collections.Generic;
 using MarsFramework;
 using MarsFramework.Entities;
 using Obvifen.MMS.Entities.Order;
 using Obvifen.MMS.Entities.Performance;
 using Talbelor;
+using Talbelor.Utilities;
 using Xunit;
 
 namespace Tests
@@ -40,12 +41,22 @@ namespace Tests
         [Fact]
         public void SubmitThatFailsInsideComesBackAsProcessFailure()
         {
-            SubmitOrdersSearchOptions request = new SubmitOrdersSearchOptions { orderEntryRequests = new Collection<OrderEntry>() };
-
-            SubmitOrdersSearchResult result = new TalbelorOrderService().SubmitOrders(HostData(request));
+            // A payload of another type arrives as a null request.
+            SubmitOrdersSearchResult result = new TalbelorOrderService().SubmitOrders(HostData(new OrderStatusSearchOptions()));
 
             Assert.Equal(Code(ErrorFields.PROCESS_FAILURE), result.status.StatusCode);
             Assert.Contains("Talbelor", result.status.DetailedMessage[0]);
+        }
+
+        [Fact]
+        public void ErrorDetailFillsOnlyItsPlaceholders()
+        {
+            UpdateOrdersResponseHelper helper = new UpdateOrdersResponseHelper();
+
+            helper.AppendError("101|{ExternalServiceCallName} failed with {ErrorCode}; see the ErrorCode list.|Process Failure",
+                new Dictionary<string, string> { { "ExternalServiceCallName", "Talbelor" }, { "ErrorCode", "7" } });
+
+            Assert.Equal("Talbelor failed with 7; see the ErrorCode list.", helper.Response.status.DetailedMessage[0]);
         }
     }
 }

@@ -43,12 +43,12 @@ namespace Tests
         });
 
         /// <summary>
-        /// Stores a new brand with the tests' credentials whose endpoint is the provider stand-in,
-        /// or, with listening false, a loopback port where nothing listens.
+        /// Stores a new brand with the tests' credentials (or the given token) whose endpoint is the
+        /// provider stand-in, or, with listening false, a loopback port where nothing listens.
         /// </summary>
-        internal static string StoreBrand(bool listening)
+        internal static string StoreBrand(bool listening, string securityToken = SecurityToken)
         {
-            return StoreBrand(listening ? provider.Value : FreePort());
+            return StoreBrand(listening ? provider.Value : FreePort(), securityToken);
         }
 
         /// <summary>
@@ -59,10 +59,10 @@ namespace Tests
             return StoreBrand(((IPEndPoint)silent.Value.LocalEndpoint).Port);
         }
 
-        private static string StoreBrand(int port)
+        private static string StoreBrand(int port, string securityToken = SecurityToken)
         {
             StartSqlServer();
-            Brand brand = new Brand { Name = "Brand-" + Guid.NewGuid(), APIKey = SolutionId, SecurityToken = SecurityToken, EndpointUrl = "http://127.0.0.1:" + port + "/", ServiceImplementationName = "Talbelor" };
+            Brand brand = new Brand { Name = "Brand-" + Guid.NewGuid(), APIKey = SolutionId, SecurityToken = securityToken, EndpointUrl = "http://127.0.0.1:" + port + "/", ServiceImplementationName = "Talbelor" };
             return new SqlStoredProcedureDataAccess<Brand>().Insert(brand).Name;
         }
 

@@ -96,6 +96,11 @@ namespace Tests
 
             AssertStatus(ErrorFields.INVALID_EMAIL, result.status);
             Assert.Null(result.orderEntryResponses);
+
+            AssertStatus(ErrorFields.ORDER_REQUIRED, Submit(new SubmitOrdersSearchOptions { orderEntryRequests = new Collection<OrderEntry>() }).status);
+            SubmitOrdersSearchOptions noLines = Order(StandIns.StoreBrand(false), Guid.NewGuid().ToString());
+            noLines.orderEntryRequests[0].inventoryOrderItems.Clear();
+            AssertStatus(ErrorFields.ORDER_LINEITEM_REQUIRED, Submit(noLines).status);
         }
 
         [Fact]
@@ -136,6 +141,20 @@ namespace Tests
             UpdateOrdersSearchResult again = Cancel(brand, transaction);
             AssertStatus(ErrorFields.INVALID_TRANSACTIONID, again.status);
             Assert.Equal("true", again.updateOrderResponses[0].serverError);
+        }
+
+        [Fact]
+        public void CancelFailuresComeBackAsProcessFailure()
+        {
+            // The provider refuses the brand's token with a code other than 0 or 1.
+            UpdateOrdersSearchResult refused = Cancel(StandIns.StoreBrand(true, "wrong token"), Guid.NewGuid().ToString());
+            AssertStatus(ErrorFields.PROCESS_FAILURE, refused.status);
+            Assert.Contains("1001", refused.status.DetailedMessage[0]);
+
+            UpdateOrdersSearchOptions twice = Sample<UpdateOrdersSearchOptions>("cancel.xml");
+            Collection<ItemCustomization> items = twice.updateOrderRequests[0].orderLineUpdates[0].itemCustomizations;
+            items.Add(new ItemCustomization { parameterName = "Brand", parameterValue = "Other" });
+            AssertStatus(ErrorFields.PROCESS_FAILURE, new TalbelorOrderService().UpdateOrders(HostData(twice)).status);
         }
 
         [Fact]

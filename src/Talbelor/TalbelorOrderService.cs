@@ -235,8 +235,8 @@ namespace Talbelor
 
                     if (populateDetailedMessage)
                     {
-                        // The detail segment may hold placeholders written as {Name}; only the key
-                        // text is replaced, and the braces are removed afterwards.
+                        // The detail segment may hold placeholders written as {Name}; only the
+                        // braced placeholder is replaced, and the braces are removed afterwards.
                         detMsg = statusCodes[1];
                         if (parameters != null)
                         {
@@ -245,12 +245,12 @@ namespace Talbelor
                             {
                                 // Given "{ErrorCode} from {ExternalServiceCallName}" with
                                 // ErrorCode=5 and ExternalServiceCallName=Talbelor, the result is
-                                // "5 from Talbelor". Because all braces are stripped on every
-                                // pass, a brace inside a parameter value is removed too.
-                                detMsg = detMsg.Replace(string.Format("{0}", s.Key), s.Value);
-                                detMsg = detMsg.Replace("{", "");
-                                detMsg = detMsg.Replace("}", "");
+                                // "5 from Talbelor". Because all braces are stripped after the
+                                // loop, a brace inside a parameter value is removed too.
+                                detMsg = detMsg.Replace(string.Format("{{{0}}}", s.Key), s.Value);
                             }
+                            detMsg = detMsg.Replace("{", "");
+                            detMsg = detMsg.Replace("}", "");
                         }
                         status.DetailedMessage.Add(detMsg);
                     }
@@ -325,8 +325,8 @@ namespace Talbelor
                 //Validate the incoming request
                 searchResults = ValidateSubmitOrdersRequest(searchOptions, appData, out isValid);
 
-                // Returns the validation response without contacting the provider; in the shown
-                // validator isValid stays true, so errors are held only in the helper response.
+                // Returns the validation response without contacting the provider when the
+                // validator found no order or an order without lines.
                 if (!isValid)
                 {
                     EventServiceHelper.MakeLogEntry("Validation Failed", iEvent, AppDomain.CurrentDomain.FriendlyName,
@@ -743,7 +743,7 @@ namespace Talbelor
                 XmlDocument xmlDoc = new XmlDocument();
                 // External entities and DTDs are not resolved while the mapping file is read.
                 xmlDoc.XmlResolver = null;
-                // The stream is opened here and is not closed in this method.
+                // The stream is opened here and closed in the finally block below.
                 configStream = LoadFileToStream(configFile);
                 xmlDoc.Load(configStream);
 
@@ -786,6 +786,10 @@ namespace Talbelor
             catch
             {
                 throw;
+            }
+            finally
+            {
+                if (configStream != null) configStream.Dispose();
             }
         }
 
@@ -1119,8 +1123,8 @@ namespace Talbelor
         private Obvifen.MMS.Entities.Order.SubmitOrdersSearchResult ValidateSubmitOrdersRequest(Obvifen.MMS.Entities.Order.SubmitOrdersSearchOptions request,
    MarsFramework.Entities.ApplicationData appData, out bool isValid)
         {
-            // isValid is never set to false here; problems are reported only through errors
-            // appended to the helper response.
+            // isValid is cleared for a missing order list and for an order without lines, and
+            // the problems are reported through errors appended to the helper response.
             isValid = true;
             string ReqErrMsg = string.Empty;
 
@@ -1133,7 +1137,8 @@ namespace Talbelor
             }
             else if (request.orderEntryRequests == null || request.orderEntryRequests.Count == 0)
             {
-                SubmitOrdersResponseHelper.AppendError(ErrorFields.ORDER_REQUIRED, null);
+                isValid = false;
+                SubmitOrdersResponseHelper.AppendError(ErrorFields.ORDER_REQUIRED, new Dictionary<string, string>());
                 return SubmitOrdersResponseHelper.Response;
             }
             else
@@ -1151,6 +1156,7 @@ namespace Talbelor
                         // The same dictionary is reused, so each appended error carries the index
                         // of the order that failed at that moment.
                         parameters["OrderIndex"] = orderIndex.ToString();
+                        isValid = false;
                         SubmitOrdersResponseHelper.AppendError(ErrorFields.ORDER_LINEITEM_REQUIRED, parameters);
                     }
 
@@ -1303,8 +1309,8 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                     string solutionId = string.Empty;
                     string securityToken = string.Empty;
                     string strValue = string.Empty;
-                    // A repeated parameterName makes ToDictionary throw; that exception is caught
-                    // by the outer handler and only logged.
+                    // A repeated parameterName makes ToDictionary throw; the outer handler logs
+                    // that exception and passes it on.
                     Dictionary<string, string> ItemCustomizations = request.updateOrderRequests[0].orderLineUpdates[0].itemCustomizations.ToDictionary(v => v.parameterName, v => v.parameterValue);
                     string hcid = ""; string strStatusCode = ""; string strDescription = "";
                     StringBuilder requestString = new StringBuilder();
@@ -1417,7 +1423,12 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                                     searchResults = UpdateOrdersResponseHelper.Response;
                                 }
                                 else
+                                {
+                                    // Any other code becomes PROCESS_FAILURE with the provider's
+                                    // code and description, as in the submit path.
+                                    UpdateOrdersResponseHelper.AppendError(ErrorFields.PROCESS_FAILURE, new Dictionary<string, string> { { "ErrorCode", strStatusCode }, { "ErrorDescription", strDescription }, { "ExternalServiceCallName", "Talbelor API: cancelorder" } });
                                     searchResults = UpdateOrdersResponseHelper.Response;
+                                }
                         }//try closes
                         catch (Exception ex)
                         {
@@ -1480,6 +1491,8 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                     EventServiceHelper.MakeLogEntry("ProcessingError", providerEvent, ex,
                          AppDomain.CurrentDomain.FriendlyName, Severity.Critical);
                 }
+                // Passed on so that UpdateOrders returns it as a PROCESS_FAILURE status.
+                throw;
             }
             finally
             {
@@ -1550,12 +1563,13 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                             //Replace given parameters in the detailed message, to give more information as to why the error is populated
                             foreach (KeyValuePair<string, string> s in parameters)
                             {
-                                // Placeholder replacement: the key is replaced and every brace
-                                // removed, so "{ErrorCode}" with ErrorCode=7 becomes "7".
-                                detMsg = detMsg.Replace(string.Format("{0}", s.Key), s.Value);
-                                detMsg = detMsg.Replace("{", "");
-                                detMsg = detMsg.Replace("}", "");
+                                // Placeholder replacement: the braced key is replaced and, after
+                                // the loop, every brace removed, so "{ErrorCode}" with ErrorCode=7
+                                // becomes "7".
+                                detMsg = detMsg.Replace(string.Format("{{{0}}}", s.Key), s.Value);
                             }
+                            detMsg = detMsg.Replace("{", "");
+                            detMsg = detMsg.Replace("}", "");
                         }
                         status.DetailedMessage.Add(detMsg);
                     }

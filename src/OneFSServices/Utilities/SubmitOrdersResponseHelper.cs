@@ -64,13 +64,12 @@ namespace OneFSServices.Utilities
                 DetailMessage = ErrorsCodes[1];
                 foreach (KeyValuePair<string, string> param in parameters)
                 {
-                    // Replace field variable
-                    DetailMessage = DetailMessage.Replace(string.Format("{0}", param.Key), param.Value);
-                    // Braces are removed on every pass, so placeholders after the first are
-                    // matched by bare name.
-                    DetailMessage = DetailMessage.Replace("{", "");
-                    DetailMessage = DetailMessage.Replace("}", "");
+                    // Replace field variable: only the braced placeholder, not the bare name
+                    DetailMessage = DetailMessage.Replace(string.Format("{{{0}}}", param.Key), param.Value);
                 }
+                // Braces are removed once all placeholders are filled.
+                DetailMessage = DetailMessage.Replace("{", "");
+                DetailMessage = DetailMessage.Replace("}", "");
                 this.Response.status.DetailedMessage = new Collection<string>();
                 this.Response.status.DetailedMessage.Add(DetailMessage);
                 this.Response.status.StatusMessage = ErrorsCodes[2];

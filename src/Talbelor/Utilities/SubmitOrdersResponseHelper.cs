@@ -66,14 +66,12 @@ namespace Talbelor.Utilities
                 DetailMessage = ErrorsCodes[1];
                 foreach (KeyValuePair<string, string> param in parameters)
                 {
-                    // Replace field variable
-                    DetailMessage = DetailMessage.Replace(string.Format("{0}", param.Key), param.Value);
-                    // Braces are stripped after each substitution. After the first parameter,
-                    // later "{Name}" placeholders have lost their braces and only match the bare
-                    // name.
-                    DetailMessage = DetailMessage.Replace("{", "");
-                    DetailMessage = DetailMessage.Replace("}", "");
+                    // Replace field variable: only the braced placeholder, not the bare name
+                    DetailMessage = DetailMessage.Replace(string.Format("{{{0}}}", param.Key), param.Value);
                 }
+                // Braces are stripped once all placeholders are filled.
+                DetailMessage = DetailMessage.Replace("{", "");
+                DetailMessage = DetailMessage.Replace("}", "");
                 this.Response.status.DetailedMessage = new Collection<string>();
                 this.Response.status.DetailedMessage.Add(DetailMessage);
                 this.Response.status.StatusMessage = ErrorsCodes[2];

@@ -65,13 +65,12 @@ namespace Talbelor.Utilities
                 DetailMessage = ErrorsCodes[1];
                 foreach (KeyValuePair<string, string> param in parameters)
                 {
-                    // Replace field variable
-                    DetailMessage = DetailMessage.Replace(string.Format("{0}", param.Key), param.Value);
-                    // Stripping braces inside the loop means later placeholders only match by bare
-                    // name once the first parameter has been applied.
-                    DetailMessage = DetailMessage.Replace("{", "");
-                    DetailMessage = DetailMessage.Replace("}", "");
+                    // Replace field variable: only the braced placeholder, not the bare name
+                    DetailMessage = DetailMessage.Replace(string.Format("{{{0}}}", param.Key), param.Value);
                 }
+                // Braces are stripped once all placeholders are filled.
+                DetailMessage = DetailMessage.Replace("{", "");
+                DetailMessage = DetailMessage.Replace("}", "");
                 this.Response.status.DetailedMessage = new Collection<string>();
                 this.Response.status.DetailedMessage.Add(DetailMessage);
                 this.Response.status.StatusMessage = ErrorsCodes[2];

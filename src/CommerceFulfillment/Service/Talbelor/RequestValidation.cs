@@ -311,9 +311,9 @@ namespace CommerceFulfillment.Service.Talbelor
                 {
                     this.SubmitOrdersResponseHelper.AppendError(ErrorFields.FIELD_TOO_SHORT, new Dictionary<string, string>() { { "RequiredFieldName", ReaplcePropertyName }, { "MinimumLength", "2" } });
                 }
-                // The zip rules only run when the value is shorter than two characters. In that
-                // case IsValidZipCode reports it as shorter than five.
-                if (propertyName == "recipient_zip" && value.Length <2)
+                // A recipient zip that is given gets the same 5 to 10 character rules as the
+                // purchaser's.
+                if (propertyName == "recipient_zip")
                 {
                     this.IsValidZipCode(value, propertyName);
                 }
