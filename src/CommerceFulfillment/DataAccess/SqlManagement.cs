@@ -49,7 +49,6 @@ namespace CommerceFulfillment.DataAccess
         public void CreateStoredProcedures(string databaseName, string tableName, string schema, short version)
         {
             SqlConnection conn = null;
-            SqlCommand cmd = null;
 
             try
             {
@@ -88,33 +87,29 @@ namespace CommerceFulfillment.DataAccess
                              fld.DataType.Name != "uniqueidentifier"
                              select fld;
 
+                string keyFieldWhereClause = string.Empty;
                 string keyFieldDeclaration = string.Empty;
-                string keyFieldName = string.Empty;
 
                 if (keys != null && keys.Count() > 0)
                 {
                     // Produces the WHERE text, e.g. key "Id" gives "Id = @Id". The data layer sets
                     // "@Id" by that exact name, so the key column must be called Id for the calls
                     // to bind.
-                    keyFieldDeclaration = string.Format("{0} = @{0}", keys.First().Name);
+                    keyFieldWhereClause = string.Format("{0} = @{0}", keys.First().Name);
 
                     // Only types containing "char" get a length, e.g. nvarchar with MaximumLength
                     // 50 gives "@Id nvarchar(50)". Other types are written bare.
                     if (keys.First().DataType.Name.Contains("char"))
                     {
-                        keyFieldName = string.Format("@{0} {1}({2})", keys.First().Name, keys.First().DataType.Name,
+                        keyFieldDeclaration = string.Format("@{0} {1}({2})", keys.First().Name, keys.First().DataType.Name,
                                                         MaximumLength(keys.First().DataType));
                     }
                     else
                     {
-                        keyFieldName = string.Format("@{0} {1}", keys.First().Name, keys.First().DataType.Name);
+                        keyFieldDeclaration = string.Format("@{0} {1}", keys.First().Name, keys.First().DataType.Name);
 
                     }
-                    // The argument named keyFieldName holds the parameter declaration and
-                    // keyFieldDeclaration holds the WHERE clause. The parameter names on the
-                    // receiving methods follow the same swapped meaning, so the order of arguments
-                    // is what matters.
-                    CreateGetStoredProcedure(conn, schema, tableName, version, keys.First().Name, keyFieldName, keyFieldDeclaration,
+                    CreateGetStoredProcedure(conn, schema, tableName, version, keys.First().Name, keyFieldDeclaration, keyFieldWhereClause,
                         flds);
                 }
 
@@ -124,25 +119,24 @@ namespace CommerceFulfillment.DataAccess
 
                 // An empty WHERE clause would produce a DELETE with no condition, so Delete is
                 // only generated when a key exists.
-                if (!string.IsNullOrEmpty(keyFieldDeclaration))
+                if (!string.IsNullOrEmpty(keyFieldWhereClause))
                 {
-                    CreateDeleteProcedure(conn, schema, tableName, version, keyFieldName, keyFieldDeclaration);
+                    CreateDeleteProcedure(conn, schema, tableName, version, keyFieldDeclaration, keyFieldWhereClause);
                 }
 
                 // Insert reads the new key back by its name, so like Delete it is only generated
                 // when a key exists.
-                if (!string.IsNullOrEmpty(keyFieldDeclaration))
+                if (!string.IsNullOrEmpty(keyFieldWhereClause))
                 {
                     CreateInsertStoredProcedure(conn, schema, tableName, version, keys.First().Name, flds);
                 }
 
                 // With no key, the WHERE clause is empty and the update generator only drops the
                 // old procedure without recreating it.
-                CreateUpdateStoredProcedure(conn, schema, tableName, version, keyFieldName, keyFieldDeclaration, flds);
+                CreateUpdateStoredProcedure(conn, schema, tableName, version, keyFieldDeclaration, keyFieldWhereClause, flds);
             }
             finally
             {
-                if (cmd != null) cmd.Dispose();
                 if (conn != null) conn.Dispose();
             }
         }
