@@ -498,7 +498,7 @@ namespace Talbelor
                 // Splitting on '&' assumes that no value contains a raw '&'.
                 string[] parameters = strResponseStreamData.Split('&');
                 string val = "";
-                string hcid = string.Empty;
+                string certIds = string.Empty;
                 string vCertLink = "";
                 string vCertLandLink = "";
                 string partnerTransactionID = "";
@@ -521,7 +521,7 @@ namespace Talbelor
                     else if (parameters[i].StartsWith("status_description="))
                         strDescription = val;
                     else if (parameters[i].StartsWith("talbelor_cert_id_string="))
-                        hcid = val;
+                        certIds = val;
                     else if (parameters[i].StartsWith("virtual_cert_link_string="))
                         vCertLink = val;
                     else if (parameters[i].StartsWith("virtual_cert_landing_link="))
@@ -557,7 +557,7 @@ namespace Talbelor
                     OrderEntryOrderLineStatus orderLineStatus = new OrderEntryOrderLineStatus();
 
                     orderLineStatus.orderItemCustomizations = new Collection<OrderItemCustomization>();
-                    orderLineStatus.orderItemCustomizations.Add(new OrderItemCustomization() { displayFieldType = "CertificateId", customCode = "CertificateId", customValue = hcid });
+                    orderLineStatus.orderItemCustomizations.Add(new OrderItemCustomization() { displayFieldType = "CertificateId", customCode = "CertificateId", customValue = certIds });
                     // CertificateLink carries the landing-page link, while CertificatesLink below
                     // carries the direct certificate link string.
                     orderLineStatus.orderItemCustomizations.Add(new OrderItemCustomization() { displayFieldType = "CertificateLink", customCode = "CertificateLink", customValue = vCertLandLink });
@@ -940,10 +940,10 @@ namespace Talbelor
                 requestString.Append("&purchaser_country=" + URLEncode(request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.addresses[0].countryCode ?? string.Empty));
                 requestString.Append("&purchaser_email=" + URLEncode(request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.emailAddress ?? string.Empty));
 
-                // sPhoneType and rPhoneType actually hold the mobile number, not a type; a
-                // non-empty value later turns the SMS alert flags on.
-                string sPhoneType = string.Empty;
-                string rPhoneType = string.Empty;
+                // A non-empty purchaser or recipient mobile number later turns the SMS alert flags
+                // on.
+                string purchaserMobile = string.Empty;
+                string recipientMobile = string.Empty;
                 // This null check comes after the same contactInformation has already been read
                 // above, so when it is null the method has already thrown.
                 if (request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation != null)
@@ -957,7 +957,7 @@ namespace Talbelor
                         {
                             requestString.Append("&purchaser_mobile=" + URLEncode(request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.contactNumbers.FirstOrDefault(cn => cn.phoneType == Obvifen.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber ?? string.Empty));
                             //if the numbers phonetype is 'Mobile' it is a number for SMS notification
-                            sPhoneType = request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.contactNumbers.FirstOrDefault(cn => cn.phoneType == Obvifen.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber ?? string.Empty;
+                            purchaserMobile = request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.contactNumbers.FirstOrDefault(cn => cn.phoneType == Obvifen.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber ?? string.Empty;
                         }
                     }
                 }
@@ -989,7 +989,7 @@ namespace Talbelor
                         {
                             requestString.Append("&recipient_mobile=" + URLEncode(request.orderEntryRequests[0].shipToInfo.shipToInfoShiptoKey.recipientInformation.contactInformation.contactNumbers.FirstOrDefault(cn => cn.phoneType == Obvifen.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber ?? string.Empty));
                             //if the numbers phonetype is 'Mobile' it is a number for SMS notification
-                            rPhoneType = request.orderEntryRequests[0].shipToInfo.shipToInfoShiptoKey.recipientInformation.contactInformation.contactNumbers.FirstOrDefault(cn => cn.phoneType == Obvifen.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber ?? string.Empty;
+                            recipientMobile = request.orderEntryRequests[0].shipToInfo.shipToInfoShiptoKey.recipientInformation.contactInformation.contactNumbers.FirstOrDefault(cn => cn.phoneType == Obvifen.MMS.Entities.Participant.PhoneType.Mobile).phoneNumber ?? string.Empty;
                         }
                     }
                 }
@@ -998,7 +998,7 @@ namespace Talbelor
                 // partner_cert_id_string.
                 requestString.Append("&return_partner_cert_id=1");
                 //puchaser notification parameters
-                if (sPhoneType != null && sPhoneType != string.Empty)
+                if (purchaserMobile != null && purchaserMobile != string.Empty)
                 {
                     // All three purchaser notifications, including the view email, are tied to the
                     // purchaser having a mobile number.
@@ -1014,7 +1014,7 @@ namespace Talbelor
                 }
                 // The recipient SMS is requested only when the recipient has a mobile number and a
                 // different email from the purchaser, so self-purchases get no recipient SMS.
-                if (rPhoneType != null && rPhoneType != string.Empty && request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.emailAddress != request.orderEntryRequests[0].shipToInfo.shipToInfoShiptoKey.recipientInformation.contactInformation.emailAddress)
+                if (recipientMobile != null && recipientMobile != string.Empty && request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.emailAddress != request.orderEntryRequests[0].shipToInfo.shipToInfoShiptoKey.recipientInformation.contactInformation.emailAddress)
                 {
                     requestString.Append("&cert_delivered_recipient_SMS_alert=1");//for recipient delivery SMS
                 }
@@ -1242,7 +1242,7 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                 //Validate the incoming request
                 searchs = ValidateUpdateOrdersRequest(searchOptions, appData, out isValid);
 
-                // The shown validator never clears isValid, so this branch does not run.
+                // ValidateUpdateOrdersRequest never clears isValid, so this branch does not run.
                 if (!isValid)
                 {
                     EventServiceHelper.MakeLogEntry("Validation Failed", iEvent, AppDomain.CurrentDomain.FriendlyName,
@@ -1312,7 +1312,7 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                     // A repeated parameterName makes ToDictionary throw; the outer handler logs
                     // that exception and passes it on.
                     Dictionary<string, string> ItemCustomizations = request.updateOrderRequests[0].orderLineUpdates[0].itemCustomizations.ToDictionary(v => v.parameterName, v => v.parameterValue);
-                    string hcid = ""; string strStatusCode = ""; string strDescription = "";
+                    string val = ""; string strStatusCode = ""; string strDescription = "";
                     StringBuilder requestString = new StringBuilder();
 
                     requestString.Append("request_type=cancelorder");
@@ -1396,12 +1396,12 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                                     // Value parsing matches the submit path: the text after the
                                     // first '=', not URL-decoded, with the last repeated key
                                     // winning.
-                                    hcid = parameters[i].Substring(parameters[i].IndexOf("=") + 1);
+                                    val = parameters[i].Substring(parameters[i].IndexOf("=") + 1);
 
                                     if (parameters[i].StartsWith("status_code="))
-                                        strStatusCode = hcid;
+                                        strStatusCode = val;
                                     else if (parameters[i].StartsWith("status_description="))
-                                        strDescription = hcid;
+                                        strDescription = val;
                                     
                                 }
 
@@ -1471,9 +1471,9 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                 // response.
                 if (UpdateOrdersResponseHelper.Response != null && UpdateOrdersResponseHelper.Response.status != null)
                 {
-                    long stscodeStr = UpdateOrdersResponseHelper.Response.status.StatusCode;
-                    if (stscodeStr == GetStatusCodeFromErrorMessage(ErrorFields.SUBSYTEM_EXCEPTION) ||
-                        stscodeStr == GetStatusCodeFromErrorMessage(ErrorFields.TIMEOUT))//if response statuscode = error, return service status response
+                    long statusCode = UpdateOrdersResponseHelper.Response.status.StatusCode;
+                    if (statusCode == GetStatusCodeFromErrorMessage(ErrorFields.SUBSYTEM_EXCEPTION) ||
+                        statusCode == GetStatusCodeFromErrorMessage(ErrorFields.TIMEOUT))//if response statuscode = error, return service status response
                     {
                         return searchResults = UpdateOrdersResponseHelper.Response;
                     }
