@@ -400,10 +400,9 @@ namespace Talbelor
                 // marsEvent must already be set by the public entry point, because its ClientName
                 // is read here.
                 providerEvent = InitializeEvent(providerName + "." + operationName, marsEvent.ClientName, parentEvent);
-                MMSEvent clientEvent = providerEvent as MMSEvent;
                 // The event is recorded once when it opens; UpdateProviderEvent records it again
                 // with the end time and outcome.
-                EventServiceHelper.CreateEvent(clientEvent);
+                EventServiceHelper.CreateEvent(providerEvent as MMSEvent);
 
             }
             catch
@@ -425,9 +424,8 @@ namespace Talbelor
                 providerEvent.EndDateTime = DateTime.Now;
                 providerEvent.Mode = mode;
 
-                MMSEvent clientEvent = providerEvent as MMSEvent;
                 // A second CreateEvent call records the closing state of the same EventID.
-                EventServiceHelper.CreateEvent(clientEvent);
+                EventServiceHelper.CreateEvent(providerEvent as MMSEvent);
             }
             catch
             {
@@ -442,11 +440,9 @@ namespace Talbelor
         {
             // EndpointUrl is the default address unless GetBrandInfo has already replaced it with
             // the brand's own endpoint, so the brand lookup must run before this call.
-            string strResult = string.Empty;
             TalbelorImplementation = new TalbelorWebRequest();
             // Declared virtual so a derived class can replace the network call.
-            strResult = TalbelorImplementation.SendRequest(EndpointUrl, postData);
-            return strResult;            
+            return TalbelorImplementation.SendRequest(EndpointUrl, postData);
         }
 
         /// <summary>
@@ -492,7 +488,7 @@ namespace Talbelor
                 // If errors were appended while the request was built, the helper's response is
                 // returned even though the request was already sent.
                 if (SubmitOrdersResponseHelper.Response.serverError.HasValue)
-                    return searchResults = SubmitOrdersResponseHelper.Response;
+                    return SubmitOrdersResponseHelper.Response;
 
                 // The reply is a query string such as "status_code=0&status_description=OK&...".
                 // Splitting on '&' assumes that no value contains a raw '&'.
@@ -734,7 +730,7 @@ namespace Talbelor
                 // When the TalbelorErrCdMapFile setting is absent configFile stays empty, and
                 // LoadFileToStream then throws FileNotFoundException.
                 if (ConfigurationManager.AppSettings["TalbelorErrCdMapFile"] != null)
-                    configFile = ConfigurationManager.AppSettings["TalbelorErrCdMapFile"].ToString();
+                    configFile = ConfigurationManager.AppSettings["TalbelorErrCdMapFile"];
 
                 // The shared mapping list is replaced here, so readers see a new list after each
                 // load.
@@ -1045,7 +1041,7 @@ namespace Talbelor
                         val = val.Trim();
                         // The result is not used; a validator reports problems only through its
                         // side effects on this instance, which it receives in its constructor.
-                        bool isValid = rVal.ValidationActions[firstKey](val, firstKey);
+                        rVal.ValidationActions[firstKey](val, firstKey);
                     }
 
                 }//valiadtion closes   
@@ -1067,8 +1063,7 @@ namespace Talbelor
         private string URLEncode(string str)
         {
             // HttpUtility.UrlEncode encodes a space as '+' and returns null for null input.
-            str = System.Web.HttpUtility.UrlEncode(str);
-            return str;
+            return System.Web.HttpUtility.UrlEncode(str);
         }
 
         /// <summary>
@@ -1126,7 +1121,6 @@ namespace Talbelor
             // isValid is cleared for a missing order list and for an order without lines, and
             // the problems are reported through errors appended to the helper response.
             isValid = true;
-            string ReqErrMsg = string.Empty;
 
             if (request == null)
             {
@@ -1181,7 +1175,6 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
         {
             // No checks are made here; all cancel validation happens while the request is built.
             isValid = true;
-            string ReqErrMsg = string.Empty;
 
             return UpdateOrdersResponseHelper.Response;
         }
@@ -1475,7 +1468,7 @@ MarsFramework.Entities.ApplicationData appData, out bool isValid)
                     if (statusCode == GetStatusCodeFromErrorMessage(ErrorFields.SUBSYTEM_EXCEPTION) ||
                         statusCode == GetStatusCodeFromErrorMessage(ErrorFields.TIMEOUT))//if response statuscode = error, return service status response
                     {
-                        return searchResults = UpdateOrdersResponseHelper.Response;
+                        return UpdateOrdersResponseHelper.Response;
                     }
                 }
             }//try closes

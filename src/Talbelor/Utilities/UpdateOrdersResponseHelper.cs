@@ -60,8 +60,8 @@ namespace Talbelor.Utilities
             string[] ErrorsCodes = errorMessage.Split('|');
             if (ErrorsCodes.Length > 0)
             {
-                // The extra assignment to StatusCode has no effect. A non-numeric code becomes 0.
-                this.Response.status.StatusCode = StatusCode = int.TryParse(ErrorsCodes[0], out StatusCode) ? StatusCode : 0;
+                // A non-numeric code becomes 0.
+                this.Response.status.StatusCode = int.TryParse(ErrorsCodes[0], out StatusCode) ? StatusCode : 0;
                 DetailMessage = ErrorsCodes[1];
                 foreach (KeyValuePair<string, string> param in parameters)
                 {

@@ -179,13 +179,11 @@ namespace CommerceFulfillment.Service.Talbelor
             {
                 int certquantity;
                 bool isNumeric = Int32.TryParse(value, out certquantity);
-                // The checks test isNumeric first, so Convert.ToInt32 only runs on values that
-                // TryParse has already accepted.
-                if (isNumeric && Convert.ToInt32(value) <= 0)
+                if (isNumeric && certquantity <= 0)
                 {
                     this.SubmitOrdersResponseHelper.AppendError(ErrorFields.MIN_ORDERS, new Dictionary<string, string>() { { "RequiredFieldName", ReaplcePropertyName }, { "MinOrders", "1" } });
                 }
-                else if (isNumeric && Convert.ToInt32(value) > 100)
+                else if (isNumeric && certquantity > 100)
                 {
                     this.SubmitOrdersResponseHelper.AppendError(ErrorFields.MAX_ORDERS_EXCEEDED, new Dictionary<string, string>() { { "RequiredFieldName", ReaplcePropertyName }, { "MaxOrders", "100" } });
                 }
@@ -414,7 +412,7 @@ namespace CommerceFulfillment.Service.Talbelor
             try
             {
                 DateTime dateTime = DateTime.Parse(value);
-                if ((DateTime.Parse(value)) <= DateTime.Today)
+                if (dateTime <= DateTime.Today)
                     this.SubmitOrdersResponseHelper.AppendError(ErrorFields.INVALID_DATE, new Dictionary<string, string>() { { "RequiredFieldName", ReaplcePropertyName } });
 
             }

@@ -27,7 +27,7 @@ namespace CommerceFulfillment.Service.Talbelor
                 // The default timeout is 30000 ms (30 seconds). A non-numeric TalbelorTimeOut
                 // setting makes Convert throw before any request is sent.
                 if(ConfigurationManager.AppSettings["TalbelorTimeOut"]!=null)
-                  timeout = Convert.ToInt32(ConfigurationManager.AppSettings["TalbelorTimeOut"].ToString()); 
+                  timeout = Convert.ToInt32(ConfigurationManager.AppSettings["TalbelorTimeOut"]); 
 
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 // ASCII encoding turns any non-ASCII character into "?", so the request body must
