@@ -117,17 +117,11 @@ namespace CommerceFulfillment.DataAccess
                 // usable filter columns it takes no parameters and returns every row.
                 CreateListStoredProcedure(conn, schema, tableName, version, flds, fields.ToList());
 
-                // An empty WHERE clause would produce a DELETE with no condition, so Delete is
-                // only generated when a key exists.
+                // An empty WHERE clause would produce a DELETE with no condition, and Insert reads
+                // the new key back by its name, so both are only generated when a key exists.
                 if (!string.IsNullOrEmpty(keyFieldWhereClause))
                 {
                     CreateDeleteProcedure(conn, schema, tableName, version, keyFieldDeclaration, keyFieldWhereClause);
-                }
-
-                // Insert reads the new key back by its name, so like Delete it is only generated
-                // when a key exists.
-                if (!string.IsNullOrEmpty(keyFieldWhereClause))
-                {
                     CreateInsertStoredProcedure(conn, schema, tableName, version, keys.First().Name, flds);
                 }
 
@@ -310,7 +304,7 @@ namespace CommerceFulfillment.DataAccess
                             // A separator follows only when a non-key column comes later, so a key
                             // column in last place leaves no trailing comma. The same applies to
                             // the two loops below.
-                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
+                            if (NonKeyColumnFollows(fields, i)) sb.Append(", ");
                         }
                         else
                         {
@@ -346,7 +340,7 @@ namespace CommerceFulfillment.DataAccess
                             sb.Append(fields[i].Name);
                             sb.Append("]");
 
-                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
+                            if (NonKeyColumnFollows(fields, i)) sb.Append(", ");
                         }
                     }
                     sb.Append(")\r\nvalues (");
@@ -357,7 +351,7 @@ namespace CommerceFulfillment.DataAccess
                         {
                             sb.Append("@");
                             sb.Append(fields[i].Name);
-                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
+                            if (NonKeyColumnFollows(fields, i)) sb.Append(", ");
                         }
                     }
                     // SCOPE_IDENTITY() only returns a value for identity keys. For other key types
@@ -583,7 +577,7 @@ namespace CommerceFulfillment.DataAccess
                             sb.Append(fields[i].Name);
 
                             // As in insert, no trailing comma when the last column is a key.
-                            if (fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey)) sb.Append(", ");
+                            if (NonKeyColumnFollows(fields, i)) sb.Append(", ");
                         }
                     }
                     sb.Append("\r\nWHERE ");
@@ -598,6 +592,14 @@ namespace CommerceFulfillment.DataAccess
             {
                 if (cmd != null) cmd.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Whether a non-key column comes after position i, so that a separator is due.
+        /// </summary>
+        private static bool NonKeyColumnFollows(ColumnCollection fields, int i)
+        {
+            return fields.Cast<Column>().Skip(i + 1).Any(f => !f.InPrimaryKey);
         }
 
         /// <summary>
