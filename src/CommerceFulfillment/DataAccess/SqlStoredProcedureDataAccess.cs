@@ -340,6 +340,9 @@ namespace CommerceFulfillment.DataAccess
         {
             SqlConnection conn = null;
             SqlCommand cmd = null;
+            // A property left out of modifiedPropertyNames is sent with its stored value, so its
+            // column keeps it; the stored row is read before this method opens its own connection.
+            T stored = modifiedPropertyNames == null ? null : Get(Convert.ToInt64(typeof(T).GetProperty("Id").GetValue(updatedItem, null)));
 
             try
             {
@@ -363,10 +366,8 @@ namespace CommerceFulfillment.DataAccess
                     }
                 }
 
-                //load up the parameters with values from Entity; a property left out of
-                //modifiedPropertyNames is sent with its stored value, so its column keeps it
+                //load up the parameters with values from Entity
                 Type t = typeof(T);
-                T stored = modifiedPropertyNames == null ? null : Get(Convert.ToInt64(t.GetProperty("Id").GetValue(updatedItem, null)));
                 PropertyInfo[] pis = t.GetProperties();
                 foreach (PropertyInfo pi in pis)
                 {
