@@ -88,7 +88,8 @@ namespace Tests
         public void InvalidOrderIsNotSent()
         {
             // The brand's endpoint does not listen, so a call would have given SUBSYTEM_EXCEPTION.
-            SubmitOrdersSearchOptions request = Order(StandIns.StoreBrand(false), Guid.NewGuid().ToString());
+            string brand = StandIns.StoreBrand(false);
+            SubmitOrdersSearchOptions request = Order(brand, Guid.NewGuid().ToString());
             request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.emailAddress = "not-an-email";
             request.orderEntryRequests[0].participantIdentification.participantInformation.contactInformation.addresses[0].postalCode = "6270";
 
@@ -98,7 +99,7 @@ namespace Tests
             Assert.Null(result.orderEntryResponses);
 
             AssertStatus(ErrorFields.ORDER_REQUIRED, Submit(new SubmitOrdersSearchOptions { orderEntryRequests = new Collection<OrderEntry>() }).status);
-            SubmitOrdersSearchOptions noLines = Order(StandIns.StoreBrand(false), Guid.NewGuid().ToString());
+            SubmitOrdersSearchOptions noLines = Order(brand, Guid.NewGuid().ToString());
             noLines.orderEntryRequests[0].inventoryOrderItems.Clear();
             AssertStatus(ErrorFields.ORDER_LINEITEM_REQUIRED, Submit(noLines).status);
         }
